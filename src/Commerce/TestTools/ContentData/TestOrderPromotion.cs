@@ -1,0 +1,9 @@
+using EPiServer.Commerce.Marketing;
+
+namespace EPiServer.Commerce.TestTools.ContentData
+{
+    public class TestOrderPromotion : OrderPromotion
+    {
+
+    }
+}

@@ -1,0 +1,8 @@
+using EPiServer.Commerce.Marketing;
+
+namespace EPiServer.Commerce.TestTools.ContentData
+{
+    public class TestShippingPromotion : ShippingPromotion
+    {
+    }
+}
