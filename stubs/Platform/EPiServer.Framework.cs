@@ -1,0 +1,27 @@
+// A plain stand-in of the platform's types in the namespace EPiServer.Framework, written from how src/ uses them.
+using System;
+using System.Collections.Generic;
+
+namespace EPiServer.Framework
+{
+    public class ContextCache
+    {
+        private readonly Dictionary<string, object> _items = new Dictionary<string, object>();
+
+        public static ContextCache Current { get; set; } = new ContextCache();
+
+        public virtual object this[string name]
+        {
+            get { return _items.TryGetValue(name, out var value) ? value : null; }
+            set { _items[name] = value; }
+        }
+    }
+
+    public interface ITimeProvider
+    {
+        DateTime RequestTime { get; set; }
+        DateTime UtcNow { get; }
+        DateTime Now { get; set; }
+        void Reset();
+    }
+}

@@ -1,0 +1,87 @@
+using System;
+using System.Globalization;
+using System.Threading;
+using EPiServer.Framework;
+using EPiServer.Framework.TestTools;
+using EPiServer.TestTools;
+using EPiServer.Web;
+using Xunit;
+
+namespace EPiServer.TestTools.Tests
+{
+    public class ScopeTests
+    {
+        [Fact]
+        public void CultureScope_SetsCulturesInsideAndRestoresThemOnDispose()
+        {
+            ContextCache.Current = new TestContextCache();
+            ContextCache.Current["EPiServer:ContentLanguage"] = CultureInfo.GetCultureInfo("en");
+            Thread.CurrentThread.CurrentCulture = CultureInfo.GetCultureInfo("en-US");
+            Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo("en-US");
+
+            using (new CultureScope("sv", "de-DE"))
+            {
+                Assert.Equal("sv", ((CultureInfo)ContextCache.Current["EPiServer:ContentLanguage"]).Name);
+                Assert.Equal("de-DE", Thread.CurrentThread.CurrentCulture.Name);
+                Assert.Equal("de-DE", Thread.CurrentThread.CurrentUICulture.Name);
+            }
+
+            Assert.Equal("en", ((CultureInfo)ContextCache.Current["EPiServer:ContentLanguage"]).Name);
+            Assert.Equal("en-US", Thread.CurrentThread.CurrentCulture.Name);
+            Assert.Equal("en-US", Thread.CurrentThread.CurrentUICulture.Name);
+        }
+
+        [Fact]
+        public void UserScope_SetsPrincipalAndRestoresTheOneBefore()
+        {
+            var before = Thread.CurrentPrincipal;
+            using (UserScope.Anonymous())
+            {
+                Assert.Equal(string.Empty, Thread.CurrentPrincipal.Identity.Name);
+                Assert.False(Thread.CurrentPrincipal.Identity.IsAuthenticated);
+            }
+            using (UserScope.Authenticated())
+            {
+                Assert.Equal("TestUser", Thread.CurrentPrincipal.Identity.Name);
+                Assert.True(Thread.CurrentPrincipal.Identity.IsAuthenticated);
+            }
+            using (var scope = UserScope.Unique())
+            {
+                Assert.Equal(scope.Name, Thread.CurrentPrincipal.Identity.Name);
+                Assert.True(Guid.TryParse(scope.Name, out _));
+            }
+            using (UserScope.Administrator())
+            {
+                Assert.Equal("Administrator", Thread.CurrentPrincipal.Identity.Name);
+                Assert.True(Thread.CurrentPrincipal.IsInRole("WebAdmins") && Thread.CurrentPrincipal.IsInRole("Administrators"));
+            }
+            using (UserScope.Editor())
+            {
+                Assert.True(Thread.CurrentPrincipal.IsInRole("WebEditors"));
+            }
+            using (new UserScope(new[] { "Role" }))
+            {
+                Assert.Equal("TestUser", Thread.CurrentPrincipal.Identity.Name);
+                Assert.True(Thread.CurrentPrincipal.IsInRole("Role"));
+            }
+            Assert.Same(before, Thread.CurrentPrincipal);
+        }
+
+        [Fact]
+        public void UnitTestWebHostingEnvironment_AutoReplacesInstanceUntilDisposed()
+        {
+            var former = new UnitTestWebHostingEnvironment { WebRootPath = "/former" };
+            WebHostingEnvironment.Instance = former;
+
+            using (var environment = UnitTestWebHostingEnvironment.Auto())
+            {
+                Assert.Same(environment, WebHostingEnvironment.Instance);
+                Assert.Equal(Environment.CurrentDirectory, environment.WebRootPath);
+                Assert.Equal("/", environment.WebRootVirtualPath);
+            }
+
+            Assert.Same(former, WebHostingEnvironment.Instance);
+            Assert.Equal("/sub", UnitTestWebHostingEnvironment.Auto("/sub").WebRootVirtualPath);
+        }
+    }
+}
