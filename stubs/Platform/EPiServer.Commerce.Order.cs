@@ -23,6 +23,7 @@ namespace EPiServer.Commerce.Order
 
     public interface IOrderForm
     {
+        IEnumerable<ILineItem> GetAllLineItems();
     }
 
     public interface IReturnOrderForm : IOrderForm
@@ -32,6 +33,10 @@ namespace EPiServer.Commerce.Order
     public interface ILineItem
     {
         string Code { get; }
+        decimal PlacedPrice { get; }
+        decimal Quantity { get; }
+        decimal EntryDiscountValue { get; set; }
+        decimal OrderDiscountValue { get; set; }
     }
 
     public interface IReturnLineItem : ILineItem

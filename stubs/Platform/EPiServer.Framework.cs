@@ -4,6 +4,17 @@ using System.Collections.Generic;
 
 namespace EPiServer.Framework
 {
+    public static class Validator
+    {
+        public static void ThrowIfNullOrEmpty(string name, string value)
+        {
+            if (string.IsNullOrEmpty(value))
+            {
+                throw new ArgumentException(name + " must not be null or empty.", name);
+            }
+        }
+    }
+
     public class ContextCache
     {
         private readonly Dictionary<string, object> _items = new Dictionary<string, object>();
