@@ -3,9 +3,9 @@
  * by the provider's path prefix joined with the blob URI path and compared case-insensitively.
  * Every provider instance therefore shares the same store, and Clear empties it for all of them.
  * GetBlob returns the entry found for the key, or otherwise a new blob with no content. A blob
- * keeps its bytes in its own field, filled by Write or when a stream from OpenWrite is closed, and
- * OpenRead throws while nothing has been written. Delete removes either one key or every key under
- * a container.
+ * keeps its bytes in its own field, filled by Write or when a stream from OpenWrite is closed; that
+ * also puts the blob in the store under its key. OpenRead throws while nothing has been written.
+ * Delete removes either one key or every key under a container.
  */
 using EPiServer.Framework;
 using EPiServer.Framework.Blobs;
@@ -54,7 +54,7 @@ namespace EPiServer.Commerce.TestTools.Fakes
             Blob blob;
             var key = GetBlobKey(id);
             // On a miss, a new FakeBlob with no content is returned, so OpenRead on it throws
-            // until something is written to it.
+            // until something is written to it; writing puts it in the store.
             if (!_blobs.TryGetValue(key, out var fakeBlob))
             {
                 fakeBlob = new FakeBlob(id, key);
@@ -144,6 +144,7 @@ namespace EPiServer.Commerce.TestTools.Fakes
 
             public override void Write(Stream data)
             {
+                _blobs[BlobKey] = this;
                 // A MemoryStream is copied whole by ToArray, regardless of its position; any other
                 // stream is copied from its current position to its end.
                 if (data is MemoryStream)
@@ -176,7 +177,7 @@ namespace EPiServer.Commerce.TestTools.Fakes
                     // a Dispose after Close commits only once.
                     if (Interlocked.Exchange(ref _isClosed, 1) == 0) // interlocked Gets+Sets the result should always be 0, the first time through course.
                     {
-                        _blob._content = this.ToArray();
+                        _blob.Write(this);
                     }
                     base.Close();
                 }

@@ -1,0 +1,9 @@
+// A plain payment for tests.
+using EPiServer.Commerce.Order;
+
+namespace EPiServer.Commerce.TestTools.Fakes
+{
+    public class FakePayment : IPayment
+    {
+    }
+}
