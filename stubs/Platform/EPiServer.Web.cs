@@ -1,11 +1,20 @@
 // A plain stand-in of the platform's types in the namespace EPiServer.Web, written from how src/ uses them.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using EPiServer.Core;
 
 namespace EPiServer.Web
 {
+    public static class VirtualPathUtilityEx
+    {
+        public static string RebasePhysicalPath(string path)
+        {
+            return path.Replace("[appDataPath]", Path.Combine(AppContext.BaseDirectory, "App_Data")).Replace('\\', Path.DirectorySeparatorChar);
+        }
+    }
+
     public interface IWebHostingEnvironment
     {
         string WebRootPath { get; set; }
