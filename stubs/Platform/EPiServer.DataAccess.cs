@@ -6,13 +6,4 @@ namespace EPiServer.DataAccess
         Save = 1,
         Publish = 2
     }
-
-    public static class SaveActionExtensions
-    {
-        // The primary action is the low byte; higher bits would be option flags.
-        public static SaveAction GetPrimaryAction(this SaveAction saveAction)
-        {
-            return saveAction & (SaveAction)0xFF;
-        }
-    }
 }

@@ -99,14 +99,16 @@ namespace Mediachase.Commerce.Catalog
         private readonly ReferenceConverter _referenceConverter;
         private int _lastId;
 
-        public InMemoryCatalogSystem(InMemoryContentRepository contents, ReferenceConverter referenceConverter)
+        public InMemoryCatalogSystem(InMemoryContentRepository contents)
         {
             _contents = contents;
-            _referenceConverter = referenceConverter;
+            _referenceConverter = new ReferenceConverter(contents, this);
             contents.NewLinkFor = content => content is CatalogContentBase
                 ? _referenceConverter.GetContentLink(++_lastId, content is EntryContentBase ? CatalogContentType.CatalogEntry : content is NodeContent ? CatalogContentType.CatalogNode : CatalogContentType.Catalog, 0)
                 : null;
         }
+
+        public ReferenceConverter ReferenceConverter => _referenceConverter;
 
         public CatalogDto GetCatalogDto()
         {

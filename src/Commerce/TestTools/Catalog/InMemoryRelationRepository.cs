@@ -52,7 +52,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
 
         private Relation GetMatch(Relation relation)
         {
-            return GetMatchingEntryRelation(relation) ?? GetMatchingNodeRelation(relation);
+            return (Relation)GetMatchingEntryRelation(relation) ?? GetMatchingNodeRelation(relation);
         }
 
         private EntryRelation GetMatchingEntryRelation(Relation relation)
