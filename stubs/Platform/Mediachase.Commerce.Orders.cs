@@ -81,9 +81,11 @@ namespace Mediachase.Commerce.Orders
             _parent = parent;
         }
 
+        // A new shipment gets a temporary id counting down from -1 until the order group is accepted.
         public new void Add(Shipment shipment)
         {
             shipment.Parent = _parent;
+            shipment.ShipmentId = shipment.ShipmentId != 0 ? shipment.ShipmentId : Math.Min(0, this.Min(s => (int?)s.ShipmentId) ?? 0) - 1;
             base.Add(shipment);
         }
 
@@ -233,7 +235,7 @@ namespace Mediachase.Commerce.Orders
             foreach (var form in orderGroup.OrderForms)
             {
                 form.LineItems.Where(i => i.LineItemId == 0).ToList().ForEach(i => i.LineItemId = ++_lastId);
-                form.Shipments.Where(s => s.ShipmentId == 0).ToList().ForEach(s => s.ShipmentId = ++_lastId);
+                form.Shipments.Where(s => s.ShipmentId < 0).ToList().ForEach(s => s.ShipmentId = ++_lastId);
             }
             _orderGroups.Add(orderGroup);
         }
