@@ -6,7 +6,6 @@
  * old content.
  */
 using EPiServer.Commerce.TestTools.ContentData;
-using EPiServer.Commerce.TestTools.CustomContentData;
 using EPiServer.Commerce.Marketing;
 using EPiServer.Core;
 using EPiServer.DataAccess;

@@ -56,14 +56,14 @@ namespace EPiServer.Commerce.TestTools.IntegrationTests
             Parallel.ForEach(Directory.GetFileSystemEntries(ApplicationPath, "*.dll"),
                 (file) =>
                 {
-                    AssemblyName aname = AssemblyName.GetAssemblyName(file);
-                    if (loadedAssemblies.Contains(aname.FullName))
-                    {
-                        return;
-                    }
-
                     try
                     {
+                        AssemblyName aname = AssemblyName.GetAssemblyName(file);
+                        if (loadedAssemblies.Contains(aname.FullName))
+                        {
+                            return;
+                        }
+
                         // Both caught exceptions are ignored, so one file that cannot be loaded
                         // does not abort the loop for the others.
                         Assembly.Load(aname);
