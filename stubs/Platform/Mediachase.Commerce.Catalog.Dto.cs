@@ -7,6 +7,22 @@ using Mediachase.Data.Provider;
 
 namespace Mediachase.Commerce.Catalog.Dto
 {
+    // The columns of the SEO rows of entries and of nodes.
+    public class ItemSeoRow : DtoRow
+    {
+        protected ItemSeoRow(DataRowBuilder builder)
+            : base(builder)
+        {
+        }
+
+        public int CatalogEntryId { get => Get<int>(); set => Set(value); }
+        public int CatalogNodeId { get => Get<int>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string LanguageCode { get => Get<string>(); set => Set(value); }
+        public string Uri { get => Get<string>(); set => Set(value); }
+        public string UriSegment { get => Get<string>(); set => Set(value); }
+    }
+
     public class CatalogAssociationDto : DataSet
     {
         public CatalogAssociationDto()
@@ -233,19 +249,12 @@ namespace Mediachase.Commerce.Catalog.Dto
             public void AddCatalogItemSeoRow(CatalogItemSeoRow row) => Rows.Add(row);
         }
 
-        public class CatalogItemSeoRow : DtoRow
+        public class CatalogItemSeoRow : ItemSeoRow
         {
             internal CatalogItemSeoRow(DataRowBuilder builder)
                 : base(builder)
             {
             }
-
-            public int CatalogEntryId { get => Get<int>(); set => Set(value); }
-            public int CatalogNodeId { get => Get<int>(); set => Set(value); }
-            public string Description { get => Get<string>(); set => Set(value); }
-            public string LanguageCode { get => Get<string>(); set => Set(value); }
-            public string Uri { get => Get<string>(); set => Set(value); }
-            public string UriSegment { get => Get<string>(); set => Set(value); }
         }
 
         public class CatalogItemAssetDataTable : DtoTable<CatalogItemAssetRow>
@@ -330,19 +339,12 @@ namespace Mediachase.Commerce.Catalog.Dto
             public void AddCatalogItemSeoRow(CatalogItemSeoRow row) => Rows.Add(row);
         }
 
-        public class CatalogItemSeoRow : DtoRow
+        public class CatalogItemSeoRow : ItemSeoRow
         {
             internal CatalogItemSeoRow(DataRowBuilder builder)
                 : base(builder)
             {
             }
-
-            public int CatalogEntryId { get => Get<int>(); set => Set(value); }
-            public int CatalogNodeId { get => Get<int>(); set => Set(value); }
-            public string Description { get => Get<string>(); set => Set(value); }
-            public string LanguageCode { get => Get<string>(); set => Set(value); }
-            public string Uri { get => Get<string>(); set => Set(value); }
-            public string UriSegment { get => Get<string>(); set => Set(value); }
         }
     }
 
