@@ -99,6 +99,8 @@ namespace EPiServer.TestTools.Tests
             var payByPhone = Assert.IsType<OtherPayment>(payments[0]);
             Assert.Equal((24m, "Pay By Phone", PaymentType.Other, "fake address"), (payByPhone.Amount, payByPhone.PaymentMethodName, payByPhone.PaymentType, payByPhone.BillingAddressId));
             Assert.Equal(PaymentManager.GetPaymentMethods("en").PaymentMethod.Single().PaymentMethodId, payByPhone.PaymentMethodId);
+            InitializationEngine.Start();
+            Assert.Equal(PaymentManager.GetPaymentMethods("en").PaymentMethod.Single().PaymentMethodId, new CartBuilder(Guid.NewGuid()).AddPayment().Cart.OrderForms[0].Payments[0].PaymentMethodId);
             Assert.Equal(new[] { 24m, 5m, 1m }, payments.Select(p => p.Amount));
         }
 

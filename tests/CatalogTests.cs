@@ -10,6 +10,7 @@ using EPiServer.Commerce.TestTools.Catalog;
 using EPiServer.Commerce.TestTools.IntegrationTests;
 using EPiServer.Core;
 using EPiServer.DataAccess;
+using EPiServer.Events.ChangeNotification;
 using EPiServer.Framework.Initialization;
 using EPiServer.ServiceLocation;
 using Mediachase.Commerce;
@@ -20,6 +21,7 @@ using Mediachase.Commerce.Markets;
 using Mediachase.Commerce.Pricing;
 using Mediachase.MetaDataPlus;
 using Mediachase.MetaDataPlus.Configurator;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace EPiServer.TestTools.Tests
@@ -184,6 +186,11 @@ namespace EPiServer.TestTools.Tests
             var nodeLinks = new CatalogStructure().Create(CatalogTestHelper.DefaultCatalogNodeId);
             var node = Catalog.GetCatalogNodeDto(nodeLinks.Single().ID & 0xFFFFFFF).CatalogNode.Single();
             Assert.Equal((CatalogTestHelper.RootCatalogId, CatalogTestHelper.DefaultCatalogNodeId), (node.CatalogId, node.ParentNodeId));
+
+            var catalogs = new CatalogStructure { Count = 2, EntryCount = 1, Nodes = new[] { new CatalogStructure() } }.Create();
+            Assert.Equal(new[] { CatalogContentType.Catalog, CatalogContentType.CatalogEntry, CatalogContentType.CatalogNode, CatalogContentType.Catalog, CatalogContentType.CatalogEntry, CatalogContentType.CatalogNode }, catalogs.Select(Converter.GetContentType));
+            Assert.Equal(catalogs[3], Content<IContent>(catalogs[4].ID & 0xFFFFFFF, CatalogContentType.CatalogEntry).ParentLink);
+            Assert.Equal(catalogs[3], Content<IContent>(catalogs[5].ID & 0xFFFFFFF, CatalogContentType.CatalogNode).ParentLink);
         }
 
         [Fact]
@@ -213,8 +220,8 @@ namespace EPiServer.TestTools.Tests
 
             Assert.Equal(saved.ContentLink, converter.GetContentLink("SAVED"));
             Assert.Equal(node, converter.GetContentLink("TESTCATALOGTNODE"));
-            Assert.Equal(new[] { "DEFAULTTESTVARIATION", "SAVED", "TESTCATALOGTNODE" }, converter.GetContentLinks(new[] { "x" }).Keys.OrderBy(k => k));
-            Assert.Equal(new[] { "TESTCATALOGTNODE" }, converter.GetContentLinks(null, CatalogContentType.CatalogNode).Keys);
+            Assert.Equal(new[] { "SAVED", "TESTCATALOGTNODE" }, converter.GetContentLinks(new[] { "x", "SAVED", "TESTCATALOGTNODE" }).Keys.OrderBy(k => k));
+            Assert.Equal(new[] { "TESTCATALOGTNODE" }, converter.GetContentLinks(new[] { "SAVED", "TESTCATALOGTNODE" }, CatalogContentType.CatalogNode).Keys);
             Assert.Empty(converter.GetContentLinks(null, CatalogContentType.Catalog));
             Assert.Equal("TESTCATALOGTNODE", converter.GetCode(node));
             Assert.Equal("SAVED", converter.GetCode(saved.ContentLink));
@@ -242,26 +249,32 @@ namespace EPiServer.TestTools.Tests
         }
 
         [Fact]
-        public void ChangeListeners_NotifyOnlyWhenEnabled()
+        public void ChangeListeners_HearTheCatalogsChangesOnlyWhenEnabled()
         {
-            var entryListener = (CatalogEntryChangeListener)new CatalogEntryChangeProcessor().Listeners.Single();
-            var associationListener = (CatalogAssociationChangeListener)new CatalogAssociationChangeProcessor().Listeners.Single();
-            var change = new CatalogAssociationChange { CatalogEntryId = CatalogTestHelper.DefaultVariationId };
-            CatalogEntryChangeListener.Enable = CatalogAssociationChangeListener.Enable = false;
-            Assert.Empty(entryListener.NotifyChange(null, new CatalogEntryChange { CatalogEntryId = 4 }));
-            Assert.Empty(associationListener.NotifyChange(change, change));
-
+            var listeners = ServiceLocator.Current.GetServices<IChangeProcessor<string>>().SelectMany(p => p.Listeners).ToList();
+            var entryListener = listeners.OfType<CatalogEntryChangeListener>().Single();
+            var associationListener = listeners.OfType<CatalogAssociationChangeListener>().Single();
             var calls = 0;
+            entryListener.OnNotifyChange = associationListener.OnNotifyChange = () => calls++;
+            CatalogEntryChangeListener.Enable = CatalogAssociationChangeListener.Enable = false;
+            new AssociationBuilder().CreateAssociation(new EntryBuilder().CreateVariation("QUIET").EntryId, "Quiet");
+            Assert.Equal(0, calls);
+            Assert.Empty(associationListener.NotifiedChanges);
+
             CatalogEntryChangeListener.Enable = CatalogAssociationChangeListener.Enable = true;
-            entryListener.OnNotifyChange = () => calls++;
+            var variation = new EntryBuilder().CreateVariation("HEARD");
+            Assert.Equal(1, calls);
             associationListener.OnNotifyChange = () => calls++;
-            Assert.Equal(new[] { "4" }, entryListener.NotifyChange(null, new CatalogEntryChange { CatalogEntryId = 4 }));
-            Assert.Equal(new[] { "4" }, entryListener.NotifyChange(null, new CatalogEntryChange { CatalogEntryId = 4 }));
-            Assert.Equal(new[] { change.CatalogEntryId.ToString() }, associationListener.NotifyChange(null, change));
+            new AssociationBuilder().CreateAssociation(variation.EntryId, "Accessories", CatalogTestHelper.DefaultVariationId);
             Assert.Equal(2, calls);
-            var (before, after) = associationListener.NotifiedChanges.Single();
-            Assert.Null(before.EntryContent);
-            Assert.Equal("DEFAULTTESTVARIATION", ((EntryContentBase)after.EntryContent).Code);
+            var (before, after) = associationListener.NotifiedChanges[0];
+            Assert.Equal((null, "HEARD"), (before.EntryContent, ((EntryContentBase)after.EntryContent).Code));
+            Assert.Equal("HEARD", ((EntryContentBase)associationListener.NotifiedChanges[1].Item1.EntryContent).Code);
+
+            entryListener.OnNotifyChange = () => calls++;
+            CatalogTestHelper.DeleteEntry(variation.EntryId);
+            Assert.Equal(3, calls);
+            Assert.Null(associationListener.NotifiedChanges.Last().Item2.Change);
             CatalogEntryChangeListener.Enable = CatalogAssociationChangeListener.Enable = false;
         }
 

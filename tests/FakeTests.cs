@@ -121,7 +121,7 @@ namespace EPiServer.TestTools.Tests
             cache.Insert("parent", 1, new CacheEvictionPolicy(null, new[] { "master" }));
             cache.Insert("child", 2, new CacheEvictionPolicy(new[] { "parent" }));
             Assert.Equal(new[] { "child", "master", "parent" }, cache.Items.Keys.OrderBy(k => k));
-            cache.Remove("master");
+            cache.RemoveLocal("master");
             Assert.Empty(cache.Items);
         }
 

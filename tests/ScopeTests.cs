@@ -29,6 +29,10 @@ namespace EPiServer.TestTools.Tests
             Assert.Equal("en", ((CultureInfo)ContextCache.Current["EPiServer:ContentLanguage"]).Name);
             Assert.Equal("en-US", Thread.CurrentThread.CurrentCulture.Name);
             Assert.Equal("en-US", Thread.CurrentThread.CurrentUICulture.Name);
+
+            ContextCache.Current["EPiServer:ContentLanguage"] = null;
+            new CultureScope("sv").Dispose();
+            Assert.Null(ContextCache.Current["EPiServer:ContentLanguage"]);
         }
 
         [Fact]
@@ -80,6 +84,13 @@ namespace EPiServer.TestTools.Tests
                 Assert.Equal("/", environment.WebRootVirtualPath);
             }
 
+            Assert.Same(former, WebHostingEnvironment.Instance);
+            WebHostingEnvironment.Instance = null;
+            var disposed = UnitTestWebHostingEnvironment.Auto();
+            disposed.Dispose();
+            Assert.Null(WebHostingEnvironment.Instance);
+            WebHostingEnvironment.Instance = former;
+            disposed.Dispose();
             Assert.Same(former, WebHostingEnvironment.Instance);
             Assert.Equal("/sub", UnitTestWebHostingEnvironment.Auto("/sub").WebRootVirtualPath);
         }

@@ -10,6 +10,7 @@ namespace EPiServer.TestTools
         private const string PreferredContentLanguageContextKey = "EPiServer:ContentLanguage";
 
         private CultureInfo _originalContentCulture;
+        private bool _contentCultureReplaced;
         private CultureInfo _originalCulture;
         private CultureInfo _originalUICulture;
 
@@ -42,6 +43,7 @@ namespace EPiServer.TestTools
             if (ContentCulture != null)
             {
                 _originalContentCulture = ContextCache.Current[PreferredContentLanguageContextKey] as CultureInfo;
+                _contentCultureReplaced = true;
                 ContextCache.Current[PreferredContentLanguageContextKey] = ContentCulture;
             }
             if (Culture != null)
@@ -56,10 +58,11 @@ namespace EPiServer.TestTools
 
         public void Dispose()
         {
-            if (_originalContentCulture != null)
+            if (_contentCultureReplaced)
             {
                 ContextCache.Current[PreferredContentLanguageContextKey] = _originalContentCulture;
                 _originalContentCulture = null;
+                _contentCultureReplaced = false;
             }
             if (_originalCulture != null)
             {

@@ -10,6 +10,7 @@ namespace EPiServer.TestTools
     {
         private string _webRootVirtualPath;
         private IWebHostingEnvironment _originalHostingEnvironment;
+        private bool _installed;
         private string _webRootPath;
 
         public UnitTestWebHostingEnvironment() { }
@@ -19,7 +20,8 @@ namespace EPiServer.TestTools
             var environment = new UnitTestWebHostingEnvironment
             {
                 WebRootVirtualPath = webRootVirtualPath,
-                _originalHostingEnvironment = WebHostingEnvironment.Instance
+                _originalHostingEnvironment = WebHostingEnvironment.Instance,
+                _installed = true
             };
             WebHostingEnvironment.Instance = environment;
             return environment;
@@ -27,10 +29,11 @@ namespace EPiServer.TestTools
 
         public void Dispose()
         {
-            if (_originalHostingEnvironment != null)
+            if (_installed)
             {
                 WebHostingEnvironment.Instance = _originalHostingEnvironment;
                 _originalHostingEnvironment = null;
+                _installed = false;
             }
         }
 

@@ -63,11 +63,13 @@ namespace EPiServer.Framework.Initialization
             var pluginTypes = AppDomain.CurrentDomain.GetAssemblies()
                 .Where(a => a.GetReferencedAssemblies().Any(r => r.Name == typeof(InitializationEngine).Assembly.GetName().Name))
                 .SelectMany(a => a.GetTypes());
-            foreach (var type in pluginTypes)
+            // One instance of each class per start-up, whichever of its services is asked for.
+            foreach (var type in pluginTypes.Where(t => t.IsDefined(typeof(ServiceConfigurationAttribute))))
             {
-                foreach (var configuration in type.GetCustomAttributes<ServiceConfigurationAttribute>())
+                services.AddSingleton(type);
+                foreach (var serviceType in type.GetCustomAttributes<ServiceConfigurationAttribute>().Select(c => c.ServiceType).Where(s => s != null))
                 {
-                    services.AddTransient(configuration.ServiceType ?? type, type);
+                    services.AddSingleton(serviceType, provider => provider.GetService(type));
                 }
             }
             ServiceLocator.Current = services.BuildServiceProvider();
@@ -92,7 +94,8 @@ namespace EPiServer.Framework.Initialization
 
             markets.CreateMarket(new MarketImpl(MarketId.Default) { DefaultCurrency = Currency.USD, MarketName = "Default Market" });
             var payByPhone = paymentMethods.PaymentMethod.NewPaymentMethodRow();
-            payByPhone.PaymentMethodId = Guid.NewGuid();
+            // Seeded with the same id at every start-up, as a database keeps its seeded rows' ids.
+            payByPhone.PaymentMethodId = new Guid("5E1C0A52-8C55-4D3B-9A4E-4F1B6E1D2C01");
             payByPhone.Name = "Pay By Phone";
             paymentMethods.PaymentMethod.AddPaymentMethodRow(payByPhone);
         }

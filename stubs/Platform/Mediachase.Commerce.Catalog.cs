@@ -3,16 +3,19 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Threading;
 using EPiServer.Commerce;
 using EPiServer.Commerce.Catalog.ContentTypes;
 using EPiServer.Commerce.Catalog.Linking;
 using EPiServer.Core;
 using EPiServer.DataAbstraction;
 using EPiServer.DataAccess;
+using EPiServer.Events.ChangeNotification;
 using EPiServer.ServiceLocation;
 using Mediachase.Commerce.Catalog.Dto;
 using Mediachase.Commerce.Catalog.Managers;
 using Mediachase.MetaDataPlus;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Mediachase.Commerce.Catalog
 {
@@ -143,6 +146,8 @@ namespace Mediachase.Commerce.Catalog
 
         public void SaveCatalogEntry(CatalogEntryDto dto)
         {
+            var added = dto.CatalogEntry.Where(r => r.RowState == DataRowState.Added).ToList();
+            var changed = dto.HasChanges();
             Save(dto);
             foreach (var row in dto.CatalogEntry)
             {
@@ -153,6 +158,11 @@ namespace Mediachase.Commerce.Catalog
                     c.TrackInventory = dto.Variation.Any(v => v.CatalogEntryId == row.CatalogEntryId && v.TrackInventory);
                     c.ParentLink ??= Link(row.CatalogId, CatalogContentType.Catalog);
                 });
+                if (changed)
+                {
+                    var change = new CatalogEntryChange { CatalogEntryId = row.CatalogEntryId };
+                    Notify(added.Contains(row) ? null : change, change);
+                }
             }
         }
 
@@ -188,11 +198,26 @@ namespace Mediachase.Commerce.Catalog
 
         public void SaveCatalogAssociation(CatalogAssociationDto dto)
         {
+            if (!dto.HasChanges())
+            {
+                return;
+            }
+            var added = dto.CatalogAssociation.Where(r => r.RowState == DataRowState.Added).ToList();
             Save(dto);
+            foreach (var row in dto.CatalogAssociation)
+            {
+                var change = new CatalogAssociationChange { CatalogEntryId = row.CatalogEntryId };
+                Notify(added.Contains(row) ? null : change, change);
+            }
         }
 
         public void DeleteCatalogEntry(int entryId, bool recursive)
         {
+            foreach (var row in Rows("CatalogAssociation", "CatalogEntryId", entryId).ToList())
+            {
+                Notify(new CatalogAssociationChange { CatalogEntryId = (int)row["CatalogEntryId"] }, null);
+            }
+            Notify(new CatalogEntryChange { CatalogEntryId = entryId }, null);
             Delete("CatalogEntryId", entryId);
             _contents.Delete(Link(entryId, CatalogContentType.CatalogEntry), true, EPiServer.Security.AccessLevel.NoAccess);
         }
@@ -243,6 +268,16 @@ namespace Mediachase.Commerce.Catalog
                     Child = Link((int)r["ChildEntryId"], CatalogContentType.CatalogEntry),
                     GroupName = r["GroupName"] as string
                 }));
+        }
+
+        // Hands a change to the listeners of every registered change processor, and the keys they return to that processor.
+        private static void Notify<TChange>(TChange before, TChange after)
+        {
+            foreach (var processor in ServiceLocator.Current.GetServices<IChangeProcessor<string>>())
+            {
+                var keys = processor.Listeners.OfType<IChangeListener<TChange, string>>().SelectMany(l => l.NotifyChange(before, after)).ToList();
+                processor.ProcessItems(keys, CancellationToken.None);
+            }
         }
 
         private ContentReference Link(int id, CatalogContentType type)

@@ -63,7 +63,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
             }
 
             _notifiedChanges.Add(new Tuple<ExtendedCatalogAssociationChange, ExtendedCatalogAssociationChange>(extendedBefore, extendedAfter));
-            return new[] { after.CatalogEntryId.ToString() };
+            return new[] { (after ?? before).CatalogEntryId.ToString() };
         }
     }
 

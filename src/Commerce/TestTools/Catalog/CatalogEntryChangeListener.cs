@@ -22,7 +22,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
                 OnNotifyChange();
                 OnNotifyChange = null;
             }
-            return new[] { after.CatalogEntryId.ToString() };
+            return new[] { (after ?? before).CatalogEntryId.ToString() };
         }
     }
 

@@ -54,11 +54,12 @@ namespace EPiServer.Commerce.TestTools.Catalog
             var languages = (Languages ?? parentLanguages ?? Enumerable.Empty<string>()).ToArray();
             for (var i = 0; i < Count; i++)
             {
+                var currentCatalogId = catalogId;
                 var currentNodeId = 0;
                 if (!catalogId.HasValue)
                 {
                     var catalog = BuildCatalog(languages);
-                    catalogId = catalog.CatalogId;
+                    currentCatalogId = catalog.CatalogId;
                     currentNodeId = 0;
                     languages = catalog.CatalogRow.GetCatalogLanguageRows().Select(r => r.LanguageCode).ToArray();
                     yield return _referenceConverter.GetContentLink(catalog.CatalogId, CatalogContentType.Catalog, 0);
@@ -72,7 +73,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
 
                 for (var j = 0; j < EntryCount; j++)
                 {
-                    var entry = CreateEntry(catalogId, currentNodeId, languages);
+                    var entry = CreateEntry(currentCatalogId, currentNodeId, languages);
                     yield return _referenceConverter.GetContentLink(entry.EntryId, CatalogContentType.CatalogEntry, 0);
                 }
 
@@ -80,7 +81,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
                 {
                     foreach (var child in Nodes)
                     {
-                        var entries = child.CreateInternal(catalogId, currentNodeId, languages);
+                        var entries = child.CreateInternal(currentCatalogId, currentNodeId, languages);
                         foreach (var entryLink in entries)
                         {
                             yield return entryLink;

@@ -44,12 +44,14 @@ namespace EPiServer.Commerce.TestTools.Catalog
                     return items.Select(x => _source.Get<EntryContentBase>(x))
                         .Where(c => c != null)
                         .Where(c => !string.IsNullOrEmpty(c.Code))
+                        .Where(c => codes.Contains(c.Code))
                         .GroupBy(c => c.Code)
                         .ToDictionary(g => g.Key, g => g.First().ContentLink);
                 case CatalogContentType.CatalogNode:
                     return items.Select(x => _source.Get<NodeContent>(x))
                         .Where(c => c != null)
                         .Where(c => !string.IsNullOrEmpty(c.Code))
+                        .Where(c => codes.Contains(c.Code))
                         .GroupBy(c => c.Code)
                         .ToDictionary(g => g.Key, g => g.First().ContentLink);
                 default:

@@ -80,6 +80,7 @@ namespace EPiServer.Commerce.TestTools.Fakes
 
         public void RemoveLocal(string key)
         {
+            Remove(key);
         }
 
         public void RemoveRemote(string key)
