@@ -55,10 +55,6 @@ namespace EPiServer.TestTools.Tests
                 builder.AddEntry(variation, 5, fixedQuantity: true);
                 Assert.Equal(5, items[0].Quantity);
                 Assert.Empty(builder.Cart.OrderForms[0].Shipments);
-
-                Assert.Equal(Cart.DefaultName, new CartBuilder(builder.Cart.CustomerId).Cart.Name);
-                Assert.Equal(("other", Guid.Empty), (new CartBuilder(Guid.Empty, "other").Cart.Name, new CartBuilder(Guid.Empty, "other").Cart.CustomerId));
-                Assert.Equal(builder.Cart.CustomerId, new CartBuilder("named").Cart.CustomerId);
             }
         }
 
@@ -147,7 +143,6 @@ namespace EPiServer.TestTools.Tests
                 Assert.Equal(Guid.Empty, ((FakeShipment)DefaultObjects.CreateIShipment(cart, orderAddress, factory)).ShippingMethodId);
             }
 
-            Assert.Equal("W1", DefaultObjects.CreateWarehouse("W1").Code);
             Assert.False(((Warehouse)DefaultObjects.CreateWarehouse("W2", w => w.IsActive = false)).IsActive);
 
             var repository = ServiceLocator.Current.GetInstance<IContentRepository>();

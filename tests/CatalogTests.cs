@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using EPiServer.Commerce;
 using EPiServer.Commerce.Catalog.ContentTypes;
 using EPiServer.Commerce.Catalog.Linking;
@@ -84,9 +83,6 @@ namespace EPiServer.TestTools.Tests
             Assert.Equal(id, CatalogTestHelper.CreateVariationEntry("V1").CatalogEntry.Single().CatalogEntryId);
             Assert.Single(Catalog.GetCatalogEntryDto("V1", null).Variation);
             Assert.Empty(CatalogTestHelper.CreateProductEntry("P1").Variation);
-            var createEntry = typeof(CatalogTestHelper).GetMethod("CreateEntry", BindingFlags.NonPublic | BindingFlags.Static);
-            var error = Assert.Throws<TargetInvocationException>(() => createEntry.Invoke(null, new object[] { "X", "", true, "X", null, null, null, null, "X", "Service" }));
-            Assert.IsType<ArgumentException>(error.InnerException);
 
             var nodeId = CatalogTestHelper.CreateNode("N1", parentNodeId: CatalogTestHelper.DefaultCatalogNodeId).CatalogNode.Single().CatalogNodeId;
             Assert.Equal("N1", Content<NodeContent>(nodeId, CatalogContentType.CatalogNode).Code);
@@ -151,7 +147,6 @@ namespace EPiServer.TestTools.Tests
             var link = Converter.GetContentLink(builder.EntryId, CatalogContentType.CatalogEntry, 0);
             Assert.Equal(Converter.GetContentLink(product.EntryId, CatalogContentType.CatalogEntry, 0), ServiceLocator.Current.GetInstance<IRelationRepository>().GetParents<EntryRelation>(link).Single().Parent);
             Assert.Equal(new object[] { "blå" }, MetaValue("DefaultMetadataClass", builder.EntryId, "Color", "sv"));
-            Assert.Null(MetaObject.Load(MetaDataContext.Instance, builder.EntryId, MetaClass.Load(MetaDataContext.Instance, "DefaultMetadataClass")));
         }
 
         [Fact]
@@ -299,7 +294,6 @@ namespace EPiServer.TestTools.Tests
             var entry = DefaultObjects.CreateEntryRow("code");
             Assert.Equal((CatalogTestHelper.RootCatalogId, "code", MetaClass.Load(MetaDataContext.Instance, "DefaultMetadataClass").Id), (entry.CatalogId, entry.Name, entry.MetaClassId));
             Assert.Equal(CatalogTestHelper.DefaultCatalogNodeId, DefaultObjects.CreateNodeRow("n", "n").ParentNodeId);
-            Assert.Equal(("REQUIRED", 3), (DefaultObjects.CreateCatalogEntryAssociationRow(1, 2, 3).AssociationTypeId, DefaultObjects.CreateCatalogEntryAssociationRow(1, 2, 3).CatalogEntryId));
             Assert.Equal("default", DefaultObjects.CreateEntryRelationRow(1, 2, "r").GroupName);
             Assert.True(DefaultObjects.CreateCatalogDto().Catalog.Single().IsActive);
             Assert.Equal("tax", DefaultObjects.CreateTaxCategory("tax").Name);

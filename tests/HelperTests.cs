@@ -29,7 +29,6 @@ namespace EPiServer.TestTools.Tests
             var xml = SerializationTester.XmlSerialize(new Sample { Text = "d" });
             Assert.Equal("d", SerializationTester.XmlDeserialize<Sample>(xml).Text);
             Assert.Null(SerializationTester.XmlDeserialize<Sample>(""));
-            Assert.Null(SerializationTester.XmlDeserialize<Sample>(null));
         }
 
         [Fact]

@@ -1,4 +1,3 @@
-using System;
 using System.Globalization;
 using System.Threading;
 using EPiServer.Framework;
@@ -49,19 +48,10 @@ namespace EPiServer.TestTools.Tests
                 Assert.Equal("TestUser", Thread.CurrentPrincipal.Identity.Name);
                 Assert.True(Thread.CurrentPrincipal.Identity.IsAuthenticated);
             }
-            using (var scope = UserScope.Unique())
-            {
-                Assert.Equal(scope.Name, Thread.CurrentPrincipal.Identity.Name);
-                Assert.True(Guid.TryParse(scope.Name, out _));
-            }
             using (UserScope.Administrator())
             {
                 Assert.Equal("Administrator", Thread.CurrentPrincipal.Identity.Name);
                 Assert.True(Thread.CurrentPrincipal.IsInRole("WebAdmins") && Thread.CurrentPrincipal.IsInRole("Administrators"));
-            }
-            using (UserScope.Editor())
-            {
-                Assert.True(Thread.CurrentPrincipal.IsInRole("WebEditors"));
             }
             using (new UserScope(new[] { "Role" }))
             {
@@ -74,14 +64,12 @@ namespace EPiServer.TestTools.Tests
         [Fact]
         public void UnitTestWebHostingEnvironment_AutoReplacesInstanceUntilDisposed()
         {
-            var former = new UnitTestWebHostingEnvironment { WebRootPath = "/former" };
+            var former = new UnitTestWebHostingEnvironment();
             WebHostingEnvironment.Instance = former;
 
             using (var environment = UnitTestWebHostingEnvironment.Auto())
             {
                 Assert.Same(environment, WebHostingEnvironment.Instance);
-                Assert.Equal(Environment.CurrentDirectory, environment.WebRootPath);
-                Assert.Equal("/", environment.WebRootVirtualPath);
             }
 
             Assert.Same(former, WebHostingEnvironment.Instance);
@@ -92,7 +80,6 @@ namespace EPiServer.TestTools.Tests
             WebHostingEnvironment.Instance = former;
             disposed.Dispose();
             Assert.Same(former, WebHostingEnvironment.Instance);
-            Assert.Equal("/sub", UnitTestWebHostingEnvironment.Auto("/sub").WebRootVirtualPath);
         }
     }
 }

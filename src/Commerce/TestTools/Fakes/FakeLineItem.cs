@@ -1,4 +1,3 @@
-// A plain line item for tests: every value is settable and starts at its default.
 using System.Collections;
 using EPiServer.Commerce.Order;
 

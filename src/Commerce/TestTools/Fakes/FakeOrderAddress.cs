@@ -1,4 +1,3 @@
-// A plain order address for tests.
 using EPiServer.Commerce.Order;
 
 namespace EPiServer.Commerce.TestTools.Fakes

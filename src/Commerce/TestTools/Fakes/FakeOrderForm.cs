@@ -1,4 +1,3 @@
-// A plain order form for tests: its line items are those of its fake shipments.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

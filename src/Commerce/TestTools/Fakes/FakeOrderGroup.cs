@@ -1,4 +1,3 @@
-// A plain order group for tests: a new one has a name, a customer id and an order link of its own type.
 using System;
 using System.Collections.Generic;
 using EPiServer.Commerce.Order;

@@ -1,4 +1,3 @@
-// A plain payment for tests.
 using EPiServer.Commerce.Order;
 
 namespace EPiServer.Commerce.TestTools.Fakes

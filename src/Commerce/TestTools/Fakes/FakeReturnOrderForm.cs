@@ -1,4 +1,3 @@
-// A fake order form that serves as a return form.
 using System.Collections;
 using EPiServer.Commerce.Order;
 

@@ -1,4 +1,3 @@
-// A plain shipment for tests: an address, a shipping method and line items.
 using System;
 using System.Collections.Generic;
 using EPiServer.Commerce.Order;
