@@ -83,7 +83,6 @@ namespace EPiServer.Commerce.Order
 
     public enum OrderActivityEvent
     {
-        None
     }
 
     public interface IOrderActivity : IOrderNote

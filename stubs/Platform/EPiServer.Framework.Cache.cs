@@ -33,7 +33,5 @@ namespace EPiServer.Framework.Cache
 
     public enum FailureRecoveryAction
     {
-        Nothing,
-        ClearCache
     }
 }

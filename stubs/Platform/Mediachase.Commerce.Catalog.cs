@@ -320,10 +320,6 @@ namespace Mediachase.Commerce.Catalog
                     {
                         stored.Rows.Add(row.ItemArray);
                     }
-                    else if (row.RowState == DataRowState.Modified && id != null)
-                    {
-                        Rows(table.TableName, id.ColumnName, row[id]).First().ItemArray = row.ItemArray;
-                    }
                 }
             }
             dto.AcceptChanges();

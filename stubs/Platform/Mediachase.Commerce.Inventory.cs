@@ -11,7 +11,6 @@ namespace Mediachase.Commerce.Inventory
 
     public interface IWarehouse
     {
-        string Code { get; }
     }
 
     public class Warehouse : IWarehouse

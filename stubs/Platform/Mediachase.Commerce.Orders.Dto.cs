@@ -87,8 +87,6 @@ namespace Mediachase.Commerce.Orders.Dto
             }
 
             public ShippingMethodRow NewShippingMethodRow() => (ShippingMethodRow)NewRow();
-
-            public void AddShippingMethodRow(ShippingMethodRow row) => Rows.Add(row);
         }
 
         public class ShippingMethodRow : DtoRow
@@ -120,8 +118,6 @@ namespace Mediachase.Commerce.Orders.Dto
             }
 
             public MarketShippingMethodsRow NewMarketShippingMethodsRow() => (MarketShippingMethodsRow)NewRow();
-
-            public void AddMarketShippingMethodsRow(MarketShippingMethodsRow row) => Rows.Add(row);
         }
 
         public class MarketShippingMethodsRow : DtoRow

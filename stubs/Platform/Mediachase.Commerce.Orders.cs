@@ -14,8 +14,6 @@ namespace Mediachase.Commerce.Orders
 
     public enum TaxType
     {
-        SalesTax = 1,
-        ShippingTax = 2
     }
 
     public class OrderAddress
