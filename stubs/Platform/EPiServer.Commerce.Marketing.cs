@@ -78,10 +78,7 @@ namespace EPiServer.Commerce.Marketing
     {
         public RedemptionDescription(IEnumerable<IAffectedObject> affectedObjects)
         {
-            AffectedObjects = affectedObjects;
         }
-
-        public IEnumerable<IAffectedObject> AffectedObjects { get; }
     }
 
     public abstract class GiftItemFactory
