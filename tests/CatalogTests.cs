@@ -86,6 +86,8 @@ namespace EPiServer.TestTools.Tests
 
             var nodeId = CatalogTestHelper.CreateNode("N1", parentNodeId: CatalogTestHelper.DefaultCatalogNodeId).CatalogNode.Single().CatalogNodeId;
             Assert.Equal("N1", Content<NodeContent>(nodeId, CatalogContentType.CatalogNode).Code);
+            var metaNodeId = CatalogTestHelper.CreateNode("N2", metaClassName: "DefaultMetadataClass").CatalogNode.Single().CatalogNodeId;
+            Assert.Equal(new object[] { "NODENAME" }, MetaValue("DefaultMetadataClass", metaNodeId, "DisplayName"));
             var catalogId = CatalogTestHelper.CreateCatalog("C1", false, new[] { "sv", "en", "de" });
             var catalog = Catalog.GetCatalogDto().Catalog.Single(c => c.CatalogId == catalogId);
             Assert.Equal(("sv", false), (catalog.DefaultLanguage, catalog.IsActive));
@@ -198,7 +200,7 @@ namespace EPiServer.TestTools.Tests
             var kept = builder.CreateAndSaveContent<NodeContent>(parent, c => c.StartPublish = new DateTime(2020, 1, 1), SaveAction.Publish);
 
             Assert.Equal("DRAFT", draft.Code);
-            Assert.True(draft.StartPublish < DateTime.UtcNow.AddDays(-6) && published.StartPublish > DateTime.UtcNow.AddDays(6));
+            Assert.True(draft.StartPublish < DateTime.UtcNow.AddDays(-6) && published.StartPublish < DateTime.UtcNow.AddDays(-6));
             Assert.Equal(new DateTime(2020, 1, 1), kept.StartPublish);
             Assert.Equal(parent, published.ParentLink);
             Assert.True(Guid.TryParse(published.Name, out _));

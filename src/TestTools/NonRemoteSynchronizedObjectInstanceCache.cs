@@ -25,6 +25,7 @@ namespace EPiServer.TestTools
             lock (_cache)
             {
                 _cache.Clear();
+                _dependencies.Clear();
             }
         }
 

@@ -152,7 +152,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
                     relation.NodeEntryRelation.ImportRow(DefaultObjects.CreateNodeEntryRelationRow(
                         entryDto.CatalogEntry.First().CatalogEntryId,
                         catalogNodeId.Value,
-                        RootCatalogId, 0, false));
+                        catalogId, 0, false));
 
                     CatalogContext.Current.SaveCatalogRelationDto(relation);
                 }
@@ -185,7 +185,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
                 {
                     CatalogContext.Current.SaveCatalogNode(nodeDto);
 
-                    var metaObject = DefaultObjects.CreateMetaObject("CatalogNodeEx",
+                    var metaObject = DefaultObjects.CreateMetaObject(metaClassName,
                         nodeDto.CatalogNode.First().CatalogNodeId,
                         name, "Testing Description", "en", metaObjectValues);
 
@@ -291,7 +291,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
 
             if (values != null)
             {
-                AddValuesToDictionaryMetaField(metaField.Name, values);
+                AddValuesToDictionaryMetaField(metaField.Name, values, context);
             }
 
             return metaField;
@@ -310,7 +310,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
 
             if (values != null)
             {
-                AddValuesToDictionaryMetaField(metaField.Name, values);
+                AddValuesToDictionaryMetaField(metaField.Name, values, context);
             }
 
             return metaField;
@@ -321,9 +321,10 @@ namespace EPiServer.Commerce.TestTools.Catalog
         /// </summary>
         /// <param name="metaFieldName">Name of the metafield to modify. Must have valid the valid MetaDataType.</param>
         /// <param name="values">Values to add to the metafields dictionary.</param>
-        public static void AddValuesToDictionaryMetaField(string metaFieldName, IEnumerable<string> values)
+        /// <param name="context">The MetaDataContext the field is in. If null this is based of singleton instance value.</param>
+        public static void AddValuesToDictionaryMetaField(string metaFieldName, IEnumerable<string> values, MetaDataContext context = null)
         {
-            var metaField = MetaField.Load(MetaDataContext.Instance, metaFieldName);
+            var metaField = MetaField.Load(context ?? MetaDataContext.Instance, metaFieldName);
 
             foreach (var value in values)
             {

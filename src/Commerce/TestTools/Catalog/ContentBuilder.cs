@@ -43,7 +43,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
             var content = CreateContent(parentLink, cultureInfo, customization);
             if (saveAction.GetPrimaryAction() == SaveAction.Publish)
             {
-                content.StartPublish ??= DateTime.UtcNow.AddDays(7);
+                content.StartPublish ??= DateTime.UtcNow.AddDays(-7);
             }
             else
             {

@@ -134,7 +134,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
         private void SaveRelation(int? nodeId)
         {
             var relationDto = new CatalogRelationDto();
-            relationDto.NodeEntryRelation.ImportRow(DefaultObjects.CreateNodeEntryRelationRow(Entry.CatalogEntry[0].CatalogEntryId, nodeId ?? CatalogTestHelper.DefaultCatalogNodeId));
+            relationDto.NodeEntryRelation.ImportRow(DefaultObjects.CreateNodeEntryRelationRow(Entry.CatalogEntry[0].CatalogEntryId, nodeId ?? CatalogTestHelper.DefaultCatalogNodeId, Entry.CatalogEntry[0].CatalogId));
             _catalogSystem.SaveCatalogRelationDto(relationDto);
         }
     }

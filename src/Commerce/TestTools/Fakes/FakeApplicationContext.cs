@@ -15,7 +15,7 @@ namespace EPiServer.Commerce.TestTools.Fakes
         private readonly MetaDataOptions _metaDataOptions;
 
         public FakeApplicationContext(ContentTypeModelRepository contentTypeModelRepository, MetaDataOptions metaDataOptions, CatalogOptions catalogOptions)
-            : base(contentTypeModelRepository, new MetaDataOptions(), new CatalogOptions())
+            : base(contentTypeModelRepository, metaDataOptions, catalogOptions)
         {
             _metaDataOptions = metaDataOptions;
         }

@@ -18,6 +18,7 @@ namespace EPiServer.Commerce.TestTools.Fakes
         public void Clear()
         {
             _items.Clear();
+            _dependencies.Clear();
         }
 
         public object Get(string key)
