@@ -70,9 +70,9 @@ namespace EPiServer.TestTools
             {
                 if (_dependencies.TryGetValue(key, out var dependencies))
                 {
-                    foreach (var aKey in dependencies)
+                    foreach (var dependentKey in dependencies)
                     {
-                        Remove(aKey);
+                        Remove(dependentKey);
                     }
                     _dependencies.Remove(key);
                 }

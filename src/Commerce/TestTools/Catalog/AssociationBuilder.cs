@@ -11,8 +11,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
         private readonly ICatalogSystem _catalogSystem;
         public AssociationBuilder()
         {
-            _catalogSystem = EPiServer.ServiceLocation.ServiceProviderExtensions.GetInstance<ICatalogSystem>(ServiceLocator
-                .Current);
+            _catalogSystem = ServiceLocator.Current.GetInstance<ICatalogSystem>();
         }
         public CatalogAssociationDto Association { get; private set; }
 
@@ -35,9 +34,9 @@ namespace EPiServer.Commerce.TestTools.Catalog
             _catalogSystem.SaveCatalogAssociation(Association);
 
             var association = Association.CatalogAssociation.First();
-            foreach (var assicId in associatedIds)
+            foreach (var associatedId in associatedIds)
             {
-                Association.CatalogEntryAssociation.ImportRow(DefaultObjects.CreateCatalogEntryAssociationRow(association.CatalogAssociationId, catalogEntryId, assicId));
+                Association.CatalogEntryAssociation.ImportRow(DefaultObjects.CreateCatalogEntryAssociationRow(association.CatalogAssociationId, catalogEntryId, associatedId));
             }
             _catalogSystem.SaveCatalogAssociation(Association);
             return this;

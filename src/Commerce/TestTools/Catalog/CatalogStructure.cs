@@ -11,11 +11,11 @@ namespace EPiServer.Commerce.TestTools.Catalog
     public class CatalogStructure
     {
         private readonly ReferenceConverter _referenceConverter;
-        private readonly ICatalogSystem _catalogContext;
+        private readonly ICatalogSystem _catalogSystem;
         public CatalogStructure()
         {
             _referenceConverter = ServiceLocator.Current.GetInstance<ReferenceConverter>();
-            _catalogContext = ServiceLocator.Current.GetInstance<ICatalogSystem>();
+            _catalogSystem = ServiceLocator.Current.GetInstance<ICatalogSystem>();
             Count = 1;
             IsActive = true;
             EntryIsActive = true;
@@ -37,7 +37,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
             int? catalogId = null;
             if (parentNodeId > 0)
             {
-                var catalogNode = _catalogContext.GetCatalogNodeDto(parentNodeId.Value).CatalogNode
+                var catalogNode = _catalogSystem.GetCatalogNodeDto(parentNodeId.Value).CatalogNode
                     .FirstOrDefault();
                 if (catalogNode != null)
                 {

@@ -11,7 +11,7 @@ namespace EPiServer.Commerce.TestTools.Fakes
     public class FakeApplicationContext : ApplicationContext
     {
         private bool? _hasContentModelTypes;
-        private bool? _clearVersions;
+        private bool? _disableVersionSync;
         private readonly MetaDataOptions _metaDataOptions;
 
         public FakeApplicationContext(ContentTypeModelRepository contentTypeModelRepository, MetaDataOptions metaDataOptions, CatalogOptions catalogOptions)
@@ -27,7 +27,7 @@ namespace EPiServer.Commerce.TestTools.Fakes
 
         public void SetDisableVersionSync(bool? value)
         {
-            _clearVersions = value;
+            _disableVersionSync = value;
             // The value is also written into the kept metadata options, with null written as
             // false. Code that reads those options then sees the setting as well.
             _metaDataOptions.DisableVersionSync = value.HasValue ? value.Value : false;
@@ -45,7 +45,7 @@ namespace EPiServer.Commerce.TestTools.Fakes
         {
             get
             {
-                return _clearVersions.HasValue ? _clearVersions.Value : base.DisableVersionSync;
+                return _disableVersionSync.HasValue ? _disableVersionSync.Value : base.DisableVersionSync;
             }
         }
     }
