@@ -34,7 +34,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
         public T CreateAndSaveContent<T>(ContentReference parentLink, Action<T> customization = null,
             SaveAction saveAction = SaveAction.Save) where T : CatalogContentBase
         {
-            return CreateAndSaveContent(parentLink, (CultureInfo) null, customization, saveAction);
+            return CreateAndSaveContent(parentLink, null, customization, saveAction);
         }
 
         public T CreateAndSaveContent<T>(ContentReference parentLink, CultureInfo cultureInfo, Action<T> customization = null,

@@ -51,7 +51,6 @@ namespace EPiServer.Commerce.TestTools.Fakes
 
         public override Blob GetBlob(Uri id)
         {
-            Blob blob;
             var key = GetBlobKey(id);
             // On a miss, a new FakeBlob with no content is returned, so OpenRead on it throws
             // until something is written to it; writing puts it in the store.
@@ -59,8 +58,7 @@ namespace EPiServer.Commerce.TestTools.Fakes
             {
                 fakeBlob = new FakeBlob(id, key);
             }
-            blob = fakeBlob;
-            return blob;
+            return fakeBlob;
         }
 
         public override Blob CreateBlob(Uri id, string extension)
@@ -116,10 +114,10 @@ namespace EPiServer.Commerce.TestTools.Fakes
         {
             private byte[] _content;
 
-            public FakeBlob(Uri id, string fileName)
+            public FakeBlob(Uri id, string blobKey)
                 : base(id)
             {
-                this.BlobKey = fileName;
+                this.BlobKey = blobKey;
                 _content = null;
             }
 

@@ -332,9 +332,7 @@ END CATCH
                 {
                     IConnectionStringHandler connStrings = ServiceLocator.Current.GetInstance<IConnectionStringHandler>();
                     var dbHandler = new Database(connStrings.Cms.ConnectionString, connStrings.Commerce.ConnectionString);
-                    var cmsBackupFile = cmsDatabaseFileBackup;
-                    var ecfBackupFile = ecfDatabaseFileBackup;
-                    dbHandler.RestoreFromBackup(cmsBackupFile, ecfBackupFile);
+                    dbHandler.RestoreFromBackup(cmsDatabaseFileBackup, ecfDatabaseFileBackup);
                     break;
                 }
                 catch (Exception)

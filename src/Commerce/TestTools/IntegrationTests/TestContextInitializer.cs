@@ -127,7 +127,7 @@ namespace EPiServer.Commerce.TestTools.IntegrationTests
             DataContext.Current = new DataContext(CommerceConnectionString);
             // Reading OrderContext.Current makes it get created during initialization; the value
             // itself is discarded.
-            var catalogcontext = OrderContext.Current;
+            _ = OrderContext.Current;
         }
 
         public virtual void InitializeSiteStructure()
