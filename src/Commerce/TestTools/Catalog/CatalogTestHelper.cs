@@ -42,7 +42,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
             RootCatalogId = CreateRootCatalog();
             DefaultCatalogNodeId = CreateDefaultCatalogNode();
             DefaultVariationId = CreateDefaultVariation();
-            DefaultVariationDto = CatalogContext.Current.GetCatalogEntryDto("DEFAULTTESTVARIATION",
+            DefaultVariationDto = CatalogContext.Current.GetCatalogEntryDto(DefaultVariationCode,
                 new CatalogEntryResponseGroup(CatalogEntryResponseGroup.ResponseGroup.CatalogEntryFull));
         }
 
@@ -367,7 +367,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
 
         private static int CreateDefaultVariation()
         {
-            var variationEntry = CreateVariationEntry("DEFAULTTESTVARIATION");
+            var variationEntry = CreateVariationEntry(DefaultVariationCode);
 
             return variationEntry.CatalogEntry[0].CatalogEntryId;
         }
@@ -381,9 +381,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
 
             var nodeDto = CreateNode(code, parentNodeId: parentNodeId, seoUri: uri, name: name);
 
-            var catalogNodeId = nodeDto.CatalogNode[0].CatalogNodeId;
-
-            return catalogNodeId;
+            return nodeDto.CatalogNode[0].CatalogNodeId;
         }
 
         private static int CreateRootCatalog()

@@ -111,7 +111,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
             string seoLanguageCode = null)
         {
             Entry = new CatalogEntryDto();
-            Entry.CatalogEntry.ImportRow(DefaultObjects.CreateEntryRow(code, name, catalogId, entryType, "DefaultMetadataClass", isActive));
+            Entry.CatalogEntry.ImportRow(DefaultObjects.CreateEntryRow(code, name, catalogId, entryType, CatalogTestHelper.DefaultMetaDataClassName, isActive));
             Entry.CatalogItemSeo.ImportRow(DefaultObjects.CreateEntryItemSeoRow(Entry.CatalogEntry[0].CatalogEntryId, uri ?? code, uriSegment ?? code, seoLanguageCode));
             _catalogSystem.SaveCatalogEntry(Entry);
             SaveRelation(nodeId);
@@ -120,7 +120,7 @@ namespace EPiServer.Commerce.TestTools.Catalog
         public EntryBuilder SetMetaFields(IDictionary<string, object> metaObjectValues = null, string language = null)
         {
             var metaDataContext = CatalogContext.MetaDataContext;
-            var metaObject = DefaultObjects.CreateMetaObject("DefaultMetadataClass", Entry.CatalogEntry[0].CatalogEntryId, "NEW CAMERA", "Testing Description", language, metaObjectValues);
+            var metaObject = DefaultObjects.CreateMetaObject(CatalogTestHelper.DefaultMetaDataClassName, Entry.CatalogEntry[0].CatalogEntryId, "NEW CAMERA", "Testing Description", language, metaObjectValues);
             if (language != null)
             {
                 metaDataContext = metaDataContext.Clone();

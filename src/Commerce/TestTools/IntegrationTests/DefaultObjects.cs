@@ -223,7 +223,7 @@ namespace EPiServer.Commerce.TestTools.IntegrationTests
         }
 
         public static CatalogEntryDto.CatalogEntryRow CreateEntryRow(string code, string name = null, int? catalogId = null,
-           string classTypeId = "Variation", string metaClassName = "DefaultMetadataClass", bool isActive = true, CatalogEntryDto.CatalogEntryDataTable dataTable = null)
+           string classTypeId = "Variation", string metaClassName = CatalogTestHelper.DefaultMetaDataClassName, bool isActive = true, CatalogEntryDto.CatalogEntryDataTable dataTable = null)
         {
             var metaClass = MetaClass.Load(CatalogContext.MetaDataContext, metaClassName);
             if (metaClass == null)
@@ -250,8 +250,8 @@ namespace EPiServer.Commerce.TestTools.IntegrationTests
         {
             dataTable = dataTable ?? new CatalogEntryDto.VariationDataTable();
             var dr = dataTable.NewVariationRow();
-            dr.ListPrice = Convert.ToDecimal(1000.00);
-            dr.MaxQuantity = new decimal(50);
+            dr.ListPrice = 1000.00m;
+            dr.MaxQuantity = 50m;
             dr.SetMerchantIdNull();
             dr.MinQuantity = 1;
             dr.PackageId = 0;
